@@ -11,7 +11,7 @@ namespace PriteTia.GDataUtil {
 
     public const string IsQQ = "http://schemas.google.com/g/2005#QQ";
 
-    public const string IsGTalk = "http://schemas.google.com/g/2005#GOOGLE_TALK";
+    public const string IsGoogleTalk = "http://schemas.google.com/g/2005#GOOGLE_TALK";
 
     public const string IsICQ = "http://schemas.google.com/g/2005#ICQ";
 

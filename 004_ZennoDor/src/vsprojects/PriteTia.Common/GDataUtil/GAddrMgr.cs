@@ -8,6 +8,7 @@ using PriteTia.Common;
 using Google.GData.Client;
 using Google.GData.Extensions;
 using Google.GData.Contacts;
+using ContactsProtocols = PriteTia.GDataUtil.IMProtocols;
 
 namespace PriteTia.GDataUtil
 {
