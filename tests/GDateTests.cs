@@ -117,6 +117,28 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void WriteModifiedGivesTheNewTimeAndPlace()
+        {
+            Save(NewRec("Meeting", m_dtTomorrow));
+            Run(GParamFile.GG_PARAM_MODE_WRITE);
+            GDateRec pRec = Run(GParamFile.GG_PARAM_MODE_READ).GetRecord(0);
+
+            pRec.Type = GCommData.GG_RECTYPE_WRITE;
+            pRec.Status = GCommData.GG_STATUS_MODIFIED;
+            pRec.Start = m_dtTomorrow.AddDays(2).ToOADate();
+            pRec.End = m_dtTomorrow.AddDays(2).AddHours(2).ToOADate();
+            pRec.Location = "Room 9";
+            Save(pRec);
+            Run(GParamFile.GG_PARAM_MODE_WRITE);
+            GDateMgr pFile = Run(GParamFile.GG_PARAM_MODE_READ);
+
+            Assert.Equal(1, pFile.Count);
+            Assert.Equal(m_dtTomorrow.AddDays(2).ToOADate(), pFile.GetRecord(0).Start, 6);
+            Assert.Equal(m_dtTomorrow.AddDays(2).AddHours(2).ToOADate(), pFile.GetRecord(0).End, 6);
+            Assert.Equal("Room 9", pFile.GetRecord(0).Location);
+        }
+
+        [Fact]
         public void ReadTakesEventsWithinThreeYearsOnly()
         {
             Seed(Primary, "Past", DateTime.Now.AddYears(-4));

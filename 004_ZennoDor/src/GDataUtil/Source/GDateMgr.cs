@@ -501,9 +501,11 @@ namespace PriteTia.GDataUtil
 			eventTime.StartTime = DateTime.FromOADate(pRec.Start);
 			eventTime.EndTime = DateTime.FromOADate(pRec.End);
 			eventTime.AllDay = pRec.AllDayEvent;
+			entry.Times.Clear();
 			entry.Times.Add(eventTime);
 
 			//Set Location
+			entry.Locations.Clear();
 			if( pRec.Location != null && pRec.Location.Length > 0 )
 			{
 				Where eventLocation = new Where();
