@@ -75,16 +75,18 @@ namespace Google.GData.Client
         // Stores the entry's present values under its Id
         public void Update()
         {
-            IList pList = Store.Load(GetType(), FeedOf());
+            string sFeed = FeedOf();
+            IList pList = Store.Load(GetType(), sFeed);
             pList[IndexIn(pList)] = this;
-            Store.Save(GetType(), FeedOf(), pList);
+            Store.Save(GetType(), sFeed, pList);
         }
 
         public void Delete()
         {
-            IList pList = Store.Load(GetType(), FeedOf());
+            string sFeed = FeedOf();
+            IList pList = Store.Load(GetType(), sFeed);
             pList.RemoveAt(IndexIn(pList));
-            Store.Save(GetType(), FeedOf(), pList);
+            Store.Save(GetType(), sFeed, pList);
         }
 
         private string FeedOf()
