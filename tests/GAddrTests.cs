@@ -141,10 +141,11 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void WriteSkipsAContactWithoutEmail()
+        public void WriteReportsAContactWithoutEmail()
         {
             Save(NewRec("Ann", "Lee", null, null));
             Run(GParamFile.GG_PARAM_MODE_WRITE);
+            Assert.Contains("Error.Count=1", m_pFolder.Text("error.txt"));
 
             Assert.Equal(0, Run(GParamFile.GG_PARAM_MODE_READ).Count);
         }

@@ -174,6 +174,18 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void ReadKeepsTheRecordsFileWhenTheCalendarListFails()
+        {
+            Save(NewRec("Lunch", m_dtTomorrow));
+            string sList = m_pFolder.Path + "store/calendar/feeds/" + Folder.Email + "/allcalendars/";
+            System.IO.Directory.CreateDirectory(sList);
+            System.IO.File.WriteAllText(sList + "full.xml", "not a feed");
+
+            Assert.Equal(1, Run(GParamFile.GG_PARAM_MODE_READ).Count);
+            Assert.Contains("Error.Count=1", m_pFolder.Text("error.txt"));
+        }
+
+        [Fact]
         public void ReadFollowsNextChunkPast25()
         {
             GDateRec[] pRecs = new GDateRec[30];

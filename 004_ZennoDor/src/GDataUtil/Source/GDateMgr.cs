@@ -212,7 +212,10 @@ namespace PriteTia.GDataUtil
 				ReportStatus( "Start loading Google Calendar entries..." );
 				CsDebug.LogMsg( "Start loading Google Calendar entries...", "GDateMgr.LoadFromCloud" );
 
-				LoadCalendars();
+				if( !LoadCalendars() )
+				{
+					return false;
+				}
 			}
 			catch( System.Exception e )
 			{

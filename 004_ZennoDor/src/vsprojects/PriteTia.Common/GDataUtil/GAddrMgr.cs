@@ -815,6 +815,7 @@ namespace PriteTia.GDataUtil
 
                 if (!bIsUpdated)
                 {
+                    ReportError("(UpdateEntryValue Error) No email address: " + pRec.DisplayName);
                     return false;
                 }
 
