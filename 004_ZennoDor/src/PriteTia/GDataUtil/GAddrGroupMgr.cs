@@ -69,21 +69,18 @@ namespace PriteTia.GDataUtil
         /// <returns>true or false</returns>
         public bool Initialize()
         {
-            String sLoginEmail = m_sEmail;
-            String sLoginPassword = m_sPassword;
-
-            if (sLoginEmail == null || sLoginPassword == null)
+            if (m_sEmail == null || m_sPassword == null)
                 return false;
 
             try
             {
-                m_query = new Google.GData.Contacts.GroupsQuery(Google.GData.Contacts.GroupsQuery.CreateGroupsUri(sLoginEmail));
+                m_query = new Google.GData.Contacts.GroupsQuery(Google.GData.Contacts.GroupsQuery.CreateGroupsUri(m_sEmail));
 
                 // Instantiate a service object.
                 m_service = new Google.GData.Contacts.ContactsService("PriteTia.GDataCommon");
 
                 // Provide login credentials to the service. May throw exceptions.
-                m_service.setUserCredentials(sLoginEmail, sLoginPassword);
+                m_service.setUserCredentials(m_sEmail, m_sPassword);
 
                 // Retrieve the feed.
                 m_feed = m_service.Query(m_query);
@@ -117,8 +114,7 @@ namespace PriteTia.GDataUtil
 
             try
             {
-                Google.GData.Contacts.GroupEntry retVal = m_feed.Insert(group);
-                return retVal;
+                return m_feed.Insert(group);
             }
             catch (Exception ex)
             {
@@ -144,9 +140,7 @@ namespace PriteTia.GDataUtil
 
             foreach (Google.GData.Contacts.GroupEntry aEntry in m_feed.Entries)
             {
-                string sEntryTitle = aEntry.Title.Text;
-
-                if (sEntryTitle == sGroupTitle)
+                if (aEntry.Title.Text == sGroupTitle)
                     return aEntry;
             }
 
@@ -168,9 +162,7 @@ namespace PriteTia.GDataUtil
 
             foreach (Google.GData.Contacts.GroupEntry aEntry in m_feed.Entries)
             {
-                string sEntryUri = aEntry.Id.Uri.ToString();
-
-                if (sEntryUri == sURI)
+                if (aEntry.Id.Uri.ToString() == sURI)
                     return aEntry;
             }
 

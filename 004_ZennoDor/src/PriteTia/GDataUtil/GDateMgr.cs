@@ -169,7 +169,7 @@ namespace PriteTia.GDataUtil
 				m_sDebugPath		= m_pParamFile.GetParam( GParamFile.GG_PARAM_DEBUGPATH );
 				m_sDebugFile		= m_pParamFile.GetParam( GParamFile.GG_PARAM_DEBUGFILE );
 				m_nDebugLevel		= Convert.ToInt32( m_pParamFile.GetParam( GParamFile.GG_PARAM_DEBUGLEVEL ));
-                m_bEnableDebug		= (Convert.ToInt32( m_pParamFile.GetParam( GParamFile.GG_PARAM_DEBUGENABLE )) != 0 ) ? true : false;
+                m_bEnableDebug		= (Convert.ToInt32( m_pParamFile.GetParam( GParamFile.GG_PARAM_DEBUGENABLE )) != 0 );
 
 				CsDebug.SetDebugFPath( m_sDebugPath );
 				CsDebug.SetDebugFName( m_sDebugFile );
